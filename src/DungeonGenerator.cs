@@ -2,7 +2,7 @@ using UnityEngine;
 
 public enum GameAbility
 {
-    NULL,
+    None,
     Sword,
     Spear,
     Shield,

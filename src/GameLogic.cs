@@ -1064,19 +1064,3 @@ public class GameLogic : MonoBehaviour
         Application.Quit();
     }
 }
-
-public enum GamePhase
-{
-    MainMenu,
-    ChooseFist,
-    SelectBonus,
-    RoleAssignmentRED,
-    RoleAssignmentBLUE,
-    StartMatch,
-    Selection,
-    Movement,
-    Attack,
-    EndTurn,
-    EndGame
-
-}
