@@ -296,12 +296,12 @@ public class GameLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// isRED is the winning side here, unlike GoalLineReached, where isRED is the side that lost.
+    /// isRED is the side whose flag was destroyed, so the other side wins.
     /// </summary>
     public void FlagDestroyed(bool isRED)
     {
         Phase = GamePhase.EndGame;
-        redWon = isRED;
+        redWon = !isRED;
 
         // Both branches schedule the same panel; the winner is shown through redWon.
         if (isRED) StartCoroutine(Wait(1f, showWinPanels));
@@ -322,9 +322,8 @@ public class GameLogic : MonoBehaviour
     public void GoalLineReached(bool isRED)
     {
         Phase = GamePhase.EndGame;
-        // Reaching the goal line makes the other side the winner, so redWon is the inverse of
-        // isRED.
-        redWon = !isRED;
+        // The side whose flag reaches the goal line wins.
+        redWon = isRED;
 
         if (isRED) StartCoroutine(Wait(1f, showWinPanels));
         else StartCoroutine(Wait(1f, showWinPanels));
@@ -884,8 +883,7 @@ public class GameLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// True when every piece of the current side has a role and a flag exists anywhere on the
-    /// board. The second loop checks all pieces, so a flag on the other side also passes.
+    /// True when every piece of the current side has a role and one of them is its flag.
     /// </summary>
     public bool CheckAbilities()
     {
@@ -902,7 +900,7 @@ public class GameLogic : MonoBehaviour
 
         for (int i = 0; i < Identities.Count; i++)
         {
-            if (Identities[i].IdentityAbility == GameAbility.Flag)
+            if (Identities[i].IsRed == IsLeftPlayerTurn && Identities[i].IdentityAbility == GameAbility.Flag)
             {
                 return true;
             }
