@@ -182,7 +182,7 @@ namespace UnityEngine
         // The maximum is left out, as in Unity's int overload.
         public static int Range(int minInclusive, int maxExclusive)
         {
-            return maxExclusive <= minInclusive ? minInclusive : generator.Next(minInclusive, maxExclusive);
+            return generator.Next(minInclusive, maxExclusive);
         }
     }
 

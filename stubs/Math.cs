@@ -49,7 +49,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector3 v && this == v; }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-        public override string ToString() { return $"({x}, {y}, {z})"; }
     }
 
     public struct Vector2

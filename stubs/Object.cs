@@ -142,10 +142,6 @@ namespace UnityEngine
                 component.gameObject.components.Remove(component);
                 component.destroyed = true;
             }
-            else
-            {
-                obj.destroyed = true;
-            }
         }
     }
 
