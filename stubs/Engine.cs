@@ -23,14 +23,7 @@ namespace UnityEngine
         public static void RunFrame(float realSeconds)
         {
             Time.deltaTime = realSeconds * Time.timeScale;
-            List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-            foreach (GameObject gameObject in GameObject.all.ToArray())
-            {
-                foreach (Component component in gameObject.components)
-                {
-                    if (component is MonoBehaviour behaviour) behaviours.Add(behaviour);
-                }
-            }
+            List<MonoBehaviour> behaviours = Behaviours();
             foreach (MonoBehaviour behaviour in behaviours)
             {
                 if (Runs(behaviour) && !behaviour.started)
@@ -55,6 +48,21 @@ namespace UnityEngine
                 behaviour.routines.RemoveAll(routine => routine.done);
             }
             Input.EndFrame();
+        }
+
+        // Every behaviour of the scene as it stands now, so that objects made or destroyed meanwhile
+        // do not disturb the caller's loop.
+        internal static List<MonoBehaviour> Behaviours()
+        {
+            List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+            foreach (GameObject gameObject in GameObject.all)
+            {
+                foreach (Component component in gameObject.components)
+                {
+                    if (component is MonoBehaviour behaviour) behaviours.Add(behaviour);
+                }
+            }
+            return behaviours;
         }
 
         static bool Runs(MonoBehaviour behaviour)
@@ -198,12 +206,9 @@ namespace UnityEngine
     {
         public static void Quit()
         {
-            foreach (GameObject gameObject in GameObject.all.ToArray())
+            foreach (MonoBehaviour behaviour in Engine.Behaviours())
             {
-                foreach (Component component in gameObject.components.ToArray())
-                {
-                    if (component is MonoBehaviour behaviour) Engine.Call(behaviour, "OnApplicationQuit");
-                }
+                Engine.Call(behaviour, "OnApplicationQuit");
             }
         }
     }
