@@ -140,6 +140,7 @@ public class GameIdentity : MonoBehaviour
             if (delta == 1) {
                 anim = false;
                 delta = 0;
+                return;
             }
             // Speed 1.3 per second, so a move takes about 0.77 s.
             delta += Time.deltaTime * 1.3f;
@@ -160,8 +161,9 @@ public class GameIdentity : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Any destruction of a flag reports loss, including scene unload, which requires GameLogic
-        // to still exist then.
+        // Only a piece lost in play reports its flag and leaves an effect; unloading or quitting
+        // does neither.
+        if (!gameObject.scene.isLoaded) return;
         if (IdentityAbility == GameAbility.Flag) {
             GameLogic.singleton.FlagDestroyed(IsRed);
         }

@@ -441,6 +441,9 @@ public class GameLogic : MonoBehaviour
         SelectorVisual.render.color = new Color(1, 1, 0, 0.3f);
         Identities[selectedElement].ResetMovesVisual();
 
+        // A flag lost in this move's battle has ended the game.
+        if (Phase == GamePhase.EndGame) return;
+
         // With bonus 2, the starting side gets a second move on its first turn: the turn does not
         // flip exactly once.
         if (isFirstTurn && SelectedBonus == 2)

@@ -154,6 +154,11 @@ namespace UnityEngine
         public Transform transform { get; }
         public bool activeSelf { get; internal set; } = true;
 
+        public SceneManagement.Scene scene
+        {
+            get { return new SceneManagement.Scene { isLoaded = !SceneManagement.SceneManager.unloading }; }
+        }
+
         public bool activeInHierarchy
         {
             get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }

@@ -43,9 +43,16 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
+    // Not loaded while the stand-in's LoadScene tears the old scene down.
+    public struct Scene
+    {
+        public bool isLoaded;
+    }
+
     public static class SceneManager
     {
         static Dictionary<int, UnityAction> scenes = new Dictionary<int, UnityAction>();
+        internal static bool unloading;
 
         // The stand-in's own: the start registers the builder of each scene.
         public static void Register(int buildIndex, UnityAction build)
@@ -58,10 +65,12 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static void LoadScene(int sceneBuildIndex)
         {
+            unloading = true;
             while (GameObject.all.Count > 0)
             {
                 Object.DestroyImmediate(GameObject.all[GameObject.all.Count - 1]);
             }
+            unloading = false;
             scenes[sceneBuildIndex]();
         }
     }

@@ -265,6 +265,7 @@ public class GameTests
         Start.Press(KeyCode.D);
         Start.Wait(1.5f);
         Assert.False(flag);
+        Assert.Equal(GamePhase.EndGame, logic.Phase);
         Assert.True(logic.EndGamePanel.activeSelf);
         Assert.True(logic.redWinText.activeSelf);
         Assert.False(logic.blueWinText.activeSelf);
