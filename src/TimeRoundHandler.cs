@@ -20,9 +20,9 @@ public class TimeRoundHandler : MonoBehaviour
         
     }
 
-    public void SetDifficulty(float temp)
+    public void SetDifficulty(float multiplier)
     {
-        roundTimeMultiplier = temp;
+        roundTimeMultiplier = multiplier;
     }
     // Update is called once per frame
     void Update()
