@@ -19,7 +19,7 @@ public class GameIdentity : MonoBehaviour
     /// <summary>
     /// Index into Visual shown in place of the flag while visibleFlag is false.
     /// </summary>
-    public int FakeVisual = 1;
+    public int FakeVisual = (int)GameAbility.Sword;
 
     public Transform up;
     public Transform down;
@@ -196,19 +196,19 @@ public class GameIdentity : MonoBehaviour
             // run spears, swords, shields.
             if (GameLogic.singleton.RedTeam.SpearsInTeam == 3)
             {
-                FakeVisual = 2;
+                FakeVisual = (int)GameAbility.Spear;
                 return;
             }
             
             if (GameLogic.singleton.RedTeam.SwordsInTeam == 3)
             {
-                FakeVisual = 1;
+                FakeVisual = (int)GameAbility.Sword;
                 return;
             }
 
             if (GameLogic.singleton.RedTeam.ShieldsInTeam == 3)
             {
-                FakeVisual = 3;
+                FakeVisual = (int)GameAbility.Shield;
                 return;
             }
 
@@ -219,19 +219,19 @@ public class GameIdentity : MonoBehaviour
         {
             if (GameLogic.singleton.BlueTeam.SpearsInTeam == 3)
             {
-                FakeVisual = 2;
+                FakeVisual = (int)GameAbility.Spear;
                 return;
             }
             
             if (GameLogic.singleton.BlueTeam.SwordsInTeam == 3)
             {
-                FakeVisual = 1;
+                FakeVisual = (int)GameAbility.Sword;
                 return;
             }
 
             if (GameLogic.singleton.BlueTeam.ShieldsInTeam == 3)
             {
-                FakeVisual = 3;
+                FakeVisual = (int)GameAbility.Shield;
                 return;
             }
 
